@@ -206,8 +206,7 @@ public class StepControllerSceneComponent : SceneComponent
         {
             StopCoroutine(startNextStep);
         }
-        // This allows stepIndex == Count, in which case StartNextStep would index past the list.
-        if (stepIndex <= iconDescriptionList.Count)
+        if (stepIndex < iconDescriptionList.Count)
         {
             if (startTime)
                 startNextStep = StartCoroutine(StartNextStep());

@@ -25,7 +25,7 @@ public abstract class SceneTest : IDisposable
         Console.SetOut(console);
     }
 
-    protected static string Run(params string[] lines) => lines.Select(Program.Execute).Last();
+    protected static string Run(params string[] lines) => lines.Select(Program.Execute).ToList()[^1];
 
     protected static T Entity<T>(string name) where T : Component => EntityFrameComponent.Instance.GetEntity<T>(name);
 
