@@ -93,8 +93,8 @@ public class SubmitScore : BaseWindow
     //提交最终分数
     public void OnSubmitScore()
     {
-        // Always submits 0 under step "0"; the running total is not read here.
-        float score = 0;
+        // Submits the running total, from the GetTotalScore listener event, under step "0".
+        float score = (float)ListenerFrameComponent.Instance.TriggerEvent("GetTotalScore");
         ListenerFrameComponent.Instance.cloudPlatformSceneComponent.ExpStep("0", score.ToString("F"), "成绩提交", score.ToString("F"));
     }
     //Cancel按键获得焦点
