@@ -93,7 +93,7 @@ public static class ExampleScene
         tips.rotationMaterial = new RotationHandlesConfiguration();
         tips.linkMaterial = new LinksConfiguration();
         tips.proximityMaterial = new ProximityEffectConfiguration();
-        tips.meshOutlineMatrial = new Material { name = "Outline" };
+        tips.meshOutlineMatrial = new Material();
         foreach (var (name, description) in new[] { ("Pump", "离心泵"), ("Tank", "储水罐") })
         {
             var device = Entity(name);

@@ -21,7 +21,7 @@ namespace Cysharp.Threading.Tasks
 
             public bool IsCompleted => Time.time >= due;
             public void GetResult() { }
-            public void OnCompleted(Action continuation) => Coroutine.Start(null, Continue(due, continuation));
+            public void OnCompleted(Action continuation) => Coroutine.Start(Continue(due, continuation));
 
             static IEnumerator Continue(float due, Action continuation)
             {

@@ -28,8 +28,6 @@ namespace UnityEngine
             {
                 var clone = (Component)component.MemberwiseClone();
                 clone.gameObject = copy;
-                if (clone is MonoBehaviour behaviour)
-                    behaviour.started = false;
                 copy.components.Add(clone);
             }
             foreach (var child in original.transform.children.ToList())
@@ -104,7 +102,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Transform : Component
@@ -115,7 +112,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get; set; }
         public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
 
-        /// <summary>Moves the transform under parent, keeping its local values.</summary>
         public void SetParent(Transform parent)
         {
             this.parent?.children.Remove(this);
@@ -134,7 +130,7 @@ namespace UnityEngine
         internal bool started;
 
         /// <summary>Runs the routine up to its first yield now, and on from there in the frame loop.</summary>
-        public Coroutine StartCoroutine(IEnumerator routine) => Coroutine.Start(this, routine);
+        public Coroutine StartCoroutine(IEnumerator routine) => Coroutine.Start(routine);
         public void StopCoroutine(Coroutine routine) => routine.Stop();
     }
 
@@ -189,22 +185,17 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) => this.predicate = predicate;
     }
 
-    /// <summary>A running routine: resumed each frame once what it yielded (a WaitUntil, or null for one frame) lets it.</summary>
+    /// <summary>A routine resumed each frame once what it yielded (a WaitUntil, or null) lets it.</summary>
     public sealed class Coroutine
     {
-        readonly MonoBehaviour owner;
         readonly IEnumerator routine;
         bool done;
 
-        Coroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            this.owner = owner;
-            this.routine = routine;
-        }
+        Coroutine(IEnumerator routine) => this.routine = routine;
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
+        internal static Coroutine Start(IEnumerator routine)
         {
-            var coroutine = new Coroutine(owner, routine);
+            var coroutine = new Coroutine(routine);
             Engine.coroutines.Add(coroutine);
             coroutine.Resume();
             return coroutine;
@@ -222,9 +213,7 @@ namespace UnityEngine
                 return;
             try
             {
-                if (owner is not null && !owner)
-                    Stop();
-                else if (!(routine.Current is WaitUntil wait && !wait.predicate()) && !routine.MoveNext())
+                if (!(routine.Current is WaitUntil wait && !wait.predicate()) && !routine.MoveNext())
                     Stop();
             }
             catch
@@ -240,10 +229,8 @@ namespace UnityEngine
         public static float time => (float)((double)Engine.frame / Engine.FramesPerSecond);
     }
 
-    /// <summary>
-    /// The frame loop, driven by the host: each frame advances game time by a fixed step, calls Start once and then
-    /// Update on the enabled behaviours of active objects, and resumes the coroutines.
-    /// </summary>
+    /// <summary>The frame loop that the host drives: a frame advances game time, calls Start once, then Update, on the
+    /// enabled behaviours of active objects, and resumes the coroutines.</summary>
     public static class Engine
     {
         public const int FramesPerSecond = 50;
@@ -280,7 +267,6 @@ namespace UnityEngine
             coroutines.Clear();
         }
 
-        /// <summary>Calls the behaviour's message method of that name, private or inherited, if it has one.</summary>
         internal static void Send(Component target, string message)
         {
             if (target is not MonoBehaviour)
@@ -300,8 +286,7 @@ namespace UnityEngine
 
     public sealed class RequireComponent : Attribute
     {
-        public readonly Type type;
-        public RequireComponent(Type type) => this.type = type;
+        public RequireComponent(Type type) { }
     }
 }
 

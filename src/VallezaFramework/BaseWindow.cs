@@ -60,7 +60,7 @@ namespace VallezaFramework
     {
         public GameObject FindChild(string childName)
         {
-            return GetComponentsInChildren<Transform>(true).First(t => t.name == childName).gameObject;
+            return gameObject.GetComponentsInChildren<Transform>(true).First(t => t.name == childName).gameObject;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Microsoft.MixedReality.Toolkit.Utilities;
@@ -50,7 +49,7 @@ namespace VallezaFramework
         {
             var (target, method) = events[eventName];
             var parameters = method.GetParameters();
-            var values = args.Select((arg, i) => Convert.ChangeType(arg, parameters[i].ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            var values = args.Select((arg, i) => Convert.ChangeType(arg, parameters[i].ParameterType)).ToArray();
             return method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, values, null);
         }
     }

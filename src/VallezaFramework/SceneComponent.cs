@@ -12,8 +12,8 @@ namespace VallezaFramework
     public class AddListenerEventAttribute : Attribute { }
 
     /// <summary>
-    /// A component of a scene: when the scene starts its [AddListenerEvent] methods are registered and StartComponent
-    /// runs; when the scene unloads EndComponent runs. It also runs named timer tasks and finds entities.
+    /// A scene's component: at scene start its [AddListenerEvent] methods are registered and StartComponent runs; at
+    /// unload EndComponent runs.
     /// </summary>
     public abstract class SceneComponent : MonoBehaviour
     {
