@@ -22,14 +22,16 @@ public class SubmitScore : BaseWindow
     private PressableButtonHoloLens2 _cancelPressableButtonHoloLens2;
     private Image _cancelNoSelect;
     private Image _cancelSelect;
+    private bool _released;
     public override void Init()
     {
+       _released = false;
        ((InteractableOnFocusReceiver)_sureInteractable.InteractableEvents[0].Receiver).OnFocusOn.AddListener(OnSureEnter);
        ((InteractableOnFocusReceiver)_sureInteractable.InteractableEvents[0].Receiver).OnFocusOff.AddListener(OnSureExit);
        ((InteractableOnPressReceiver)_sureInteractable.InteractableEvents[1].Receiver).OnPress.AddListener(OnSurePressed);
        ((InteractableOnPressReceiver)_sureInteractable.InteractableEvents[1].Receiver).OnRelease.AddListener(OnSureRelease);
        // Press and release come from both the Interactable receiver and the pressable button, so
-       // handlers may run twice for one press.
+       // handlers may run twice for one press; _released lets a release act once.
        _surePressableButtonHoloLens2.ButtonPressed.AddListener(OnSurePressed);
        _surePressableButtonHoloLens2.ButtonReleased.AddListener(OnSureRelease);
 
@@ -82,8 +84,9 @@ public class SubmitScore : BaseWindow
     {
         // A release without focus or touch means the hand left the button, so it is not treated as
         // a click.
-        if (!_sureInteractable.HasFocus && !_surePressableButtonHoloLens2.IsTouching)
+        if (_released || !_sureInteractable.HasFocus && !_surePressableButtonHoloLens2.IsTouching)
             return;
+        _released = true;
         OnSubmitScore();
         ListenerFrameComponent.Instance.buttonAudioSceneComponent.PlayButtonUnpressAudio(); // 按钮弹起声音反馈
         // Waits 245 ms so the release sound plays before the window hides.
@@ -112,8 +115,9 @@ public class SubmitScore : BaseWindow
     //单击Cancel按键
     private async void OnCancelRelease()
     {
-        if (!_cancelInteractable.HasFocus && !_cancelPressableButtonHoloLens2.IsTouching)
+        if (_released || !_cancelInteractable.HasFocus && !_cancelPressableButtonHoloLens2.IsTouching)
             return;
+        _released = true;
         ListenerFrameComponent.Instance.buttonAudioSceneComponent.PlayButtonUnpressAudio(); // 按钮弹起声音反馈
         await UniTask.Delay(TimeSpan.FromMilliseconds(245));
         HideThisView();

@@ -66,7 +66,7 @@ public class ToolTipInitComponent : SceneComponent
             }
             // Sits 2 cm above the top of the device collider; requires a BoxCollider on each
             // device.
-            go.transform.localPosition = new Vector3(0, deviceObj.GetComponent<BoxCollider>().size.y / 2f + 0.02f, 0);
+            go.transform.localPosition = deviceObj.GetComponent<BoxCollider>().center + new Vector3(0, deviceObj.GetComponent<BoxCollider>().size.y / 2f + 0.02f, 0);
             go.name = "ToolTip";
             //修改子部件名字
             var entityItems = go.GetComponentsInChildren<EntityItem>(true);

@@ -137,6 +137,7 @@ namespace UnityEngine
     public class BoxCollider : Behaviour
     {
         public Vector3 size = new Vector3(1, 1, 1);
+        public Vector3 center;
     }
 
     public class MeshRenderer : Component { }
@@ -159,6 +160,8 @@ namespace UnityEngine
             this.y = y;
             this.z = z;
         }
+
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 
         public override string ToString() => $"({x}, {y}, {z})";
     }
